@@ -195,6 +195,8 @@ namespace HelloWorld
         {
             try
             {
+                base.KeyDown += new KeyEventHandler(this.HelloWorld_KeyDown);
+                base.CF_Event_powerModeChanged += new PowerModeChangedEventHandler(this.HelloWorld_CF_Event_powerModeChanged);
                 this.LoadSettings();
                 this.igo8_init();
                 this.WriteLog("CF_pluginInit");
@@ -551,7 +553,7 @@ namespace HelloWorld
 
         private void BTN2_Click(object sender, MouseEventArgs e)
         {
-            this.WriteLog("BTN1 clicked.");
+            this.WriteLog("BTN2 clicked.");
             try
             {
                 base.CF_systemCommand(CF_Actions.SHOWMAP);
@@ -564,7 +566,7 @@ namespace HelloWorld
 
         private void BTN3_Click(object sender, MouseEventArgs e)
         {
-            this.WriteLog("BTN1 clicked.");
+            this.WriteLog("BTN3 clicked.");
             try
             {
                 base.CF_systemCommand(CF_Actions.SHOWVIEW3D);
@@ -577,7 +579,7 @@ namespace HelloWorld
 
         private void BTN4_Click(object sender, MouseEventArgs e)
         {
-            this.WriteLog("BTN1 clicked.");
+            this.WriteLog("BTN4 clicked.");
             try
             {
                 base.CF_systemCommand(CF_Actions.SHOWSECTIONS);
@@ -590,7 +592,7 @@ namespace HelloWorld
 
         private void BTN5_Click(object sender, MouseEventArgs e)
         {
-            this.WriteLog("BTN1 clicked.");
+            this.WriteLog("BTN5 clicked.");
             try
             {
                 base.CF_systemCommand(CF_Actions.SHOWSPEEDOMETER);
@@ -603,7 +605,7 @@ namespace HelloWorld
 
         private void BTN6_Click(object sender, MouseEventArgs e)
         {
-            this.WriteLog("BTN1 clicked.");
+            this.WriteLog("BTN6 clicked.");
             try
             {
                 base.CF_systemCommand(CF_Actions.SHOWNAVMENU);
@@ -616,7 +618,7 @@ namespace HelloWorld
 
         private void BTN7_Click(object sender, MouseEventArgs e)
         {
-            this.WriteLog("BTN1 clicked.");
+            this.WriteLog("BTN7 clicked.");
             try
             {
                 base.CF_systemCommand(CF_Actions.SHOWHOME);
@@ -629,7 +631,7 @@ namespace HelloWorld
 
         private void BTN8_Click(object sender, MouseEventArgs e)
         {
-            this.WriteLog("BTN1 clicked.");
+            this.WriteLog("BTN8 clicked.");
             try
             {
                 base.CF_systemCommand(CF_Actions.SHOWHOME);
@@ -642,7 +644,7 @@ namespace HelloWorld
 
         private void BTN9_Click(object sender, MouseEventArgs e)
         {
-            this.WriteLog("BTN1 clicked.");
+            this.WriteLog("BTN9 clicked.");
             try
             {
                 base.CF_systemCommand(CF_Actions.SHOWHOME);
