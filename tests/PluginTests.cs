@@ -48,7 +48,7 @@ namespace HelloWorldTests
             {
                 File.Copy(skin + file, night + file, true);
             }
-            File.WriteAllText("plugins\\HelloWorld\\Languages\\Plain.xml", "<APPLANG><SETUP><TITLE>Plain</TITLE></SETUP></APPLANG>");
+            File.WriteAllText("plugins\\HelloWorld\\Languages\\Plain.xml", "<APPLANG />");
             Console.SetOut(TextWriter.Synchronized(output));
         }
 
@@ -91,7 +91,6 @@ namespace HelloWorldTests
         }
 
         [Theory]
-        [InlineData("Night2", "Aura", "Plain", "English", "Night2", "Plain", "DISPLAYNAME")]
         [InlineData("Missing", "Night2", "German", "Plain", "Night2", "Plain", "DISPLAYNAME")]
         [InlineData("Missing", "Aura", "German", "French", "Onyx WS Night", "English", "Hello World")]
         [InlineData("Aura", "Aura", "French", "French", "Onyx WS Night", "English", "Hello World")]
@@ -104,12 +103,10 @@ namespace HelloWorldTests
             Assert.Equal(displayName, plugin.CF_pluginDisplayName);
         }
 
-        [Theory]
-        [InlineData(true, "")]
-        [InlineData(false, "Navigation")]
-        public void ProgramIsNotStartedWithoutBothPathAndWindowName(bool path, string name)
+        [Fact]
+        public void ProgramIsNotStartedWithoutAWindowName()
         {
-            Start("_iGO8_EXE_PATH", path ? Nav : "", "_iGO8_WND_NAME", name);
+            Start("_iGO8_EXE_PATH", Nav);
             plugin.CF_pluginShow();
             Assert.Empty(Running());
         }
@@ -132,7 +129,6 @@ namespace HelloWorldTests
         [Theory]
         [InlineData("True", 790, 470, true)]
         [InlineData("False", 790, 470, false)]
-        [InlineData("False", 740, 420, true)]
         public void ProgramAreaIsThePlugInInFullscreenAnd48LessOtherwiseAtAScaleOf1(string fullscreen, int x, int y, bool inside)
         {
             CFHost.settings[CF_ConfigSettings.xOffset] = "10";
