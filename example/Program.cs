@@ -36,9 +36,9 @@ namespace ExampleHost
                 new Thread(delegate ()
                 {
                     string line;
-                    while ((line = Console.ReadLine()) != null && line.Trim() != "close")
+                    while ((line = Console.ReadLine()?.Trim()) != null && line != "close")
                     {
-                        string[] words = line.Trim().Split(new char[] { ' ' }, line.Trim().StartsWith("command") ? 4 : 3);
+                        string[] words = line.Split(new char[] { ' ' }, line.StartsWith("command") ? 4 : 3);
                         main.Invoke(new MethodInvoker(delegate { Run(plugin, words); main.Text = plugin.CF_pluginDisplayName; }));
                     }
                     main.Invoke(new MethodInvoker(delegate { plugin.CF_pluginClose(); main.Close(); }));

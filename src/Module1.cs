@@ -36,8 +36,13 @@ namespace HelloWorld
 
         public bool PreFilterMessage(ref Message m)
         {
+            if ((m.Msg < 0x200) || (m.Msg > 0x202) || (HelloWorld.mouse_hooc_delegate == null))
+            {
+                return false;
+            }
+            // Every message passes the filter; the pointer is read only for the mouse messages.
             Point pointer = Control.MousePosition;
-            if ((m.Msg < 0x200) || (m.Msg > 0x202) || !mouse_rect.Contains(pointer) || (HelloWorld.mouse_hooc_delegate == null))
+            if (!mouse_rect.Contains(pointer))
             {
                 return false;
             }

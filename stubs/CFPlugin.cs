@@ -41,9 +41,13 @@ namespace centrafuse.Plugins
     {
         private XmlDocument document = new XmlDocument();
 
-        public ConfigReader(string path)
+        public ConfigReader(string path) : this(new StringReader(File.ReadAllText(path)))
         {
-            document.LoadXml(File.ReadAllText(path));
+        }
+
+        public ConfigReader(TextReader reader)
+        {
+            document.Load(reader);
         }
 
         public string readPluginField(string xpath)

@@ -5,7 +5,6 @@ namespace centrafuse.Plugins
 {
     using System;
     using System.IO;
-    using System.Xml;
 
     public static class CFTools
     {
@@ -25,12 +24,11 @@ namespace centrafuse.Plugins
     /// </summary>
     public static class LanguageReader
     {
+        private static readonly ConfigReader strings = new ConfigReader(new StreamReader(typeof(LanguageReader).Assembly.GetManifestResourceStream("HostLanguage.xml")));
+
         public static string getText(string xpath)
         {
-            XmlDocument document = new XmlDocument();
-            document.Load(typeof(LanguageReader).Assembly.GetManifestResourceStream("HostLanguage.xml"));
-            XmlNode node = document.SelectSingleNode(xpath);
-            return (node == null) ? "" : node.InnerText;
+            return strings.readPluginField(xpath);
         }
     }
 }

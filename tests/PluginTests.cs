@@ -55,9 +55,10 @@ namespace HelloWorldTests
         public void Dispose()
         {
             Console.SetOut(console);
-            if (Running().Count > 0)
+            List<int> running = Running();
+            if (running.Count > 0)
             {
-                Running().ForEach(pid => Process.GetProcessById(pid).Kill());
+                running.ForEach(pid => Process.GetProcessById(pid).Kill());
                 Until(() => false, 500);
             }
             try
