@@ -122,12 +122,12 @@ namespace HelloWorld
                         ButtonText[ctr] = pluginLang.readPluginField(LanguageSection + @"_iGO8_EXE");
                         // The advanced branch reads this value through pluginConfig, while the
                         // other branch reads it from configxml.
-                        ButtonValue[ctr] = pluginConfig.readPluginField(ConfigSection + @"_iGO8_EXE_PATH");
+                        ButtonValue[ctr] = System.Web.HttpUtility.HtmlDecode(pluginConfig.readPluginField(ConfigSection + @"_iGO8_EXE_PATH"));
                         ctr++;
 
                         ButtonHandler[ctr] = new SettingsClickHandler(SetIgo8WindowName);
                         ButtonText[ctr] = pluginLang.readPluginField(LanguageSection + @"_iGO8_WND_TXT");
-                        ButtonValue[ctr] = pluginConfig.readPluginField(ConfigSection + @"_iGO8_WND_NAME");
+                        ButtonValue[ctr] = System.Web.HttpUtility.HtmlDecode(pluginConfig.readPluginField(ConfigSection + @"_iGO8_WND_NAME"));
                         ctr++;
                         ButtonHandler[ctr] = null;
                         ButtonText[ctr] = "";
@@ -169,12 +169,12 @@ namespace HelloWorld
                         ButtonText[ctr] = pluginLang.readPluginField(LanguageSection + @"_iGO8_EXE");
                         // The same missing-node rule applies here: an absent node ends the page
                         // fill at this slot.
-                        ButtonValue[ctr] = configxml.SelectSingleNode(@"/APPCONFIG/" + "_iGO8_EXE_PATH").InnerText;
+                        ButtonValue[ctr] = System.Web.HttpUtility.HtmlDecode(configxml.SelectSingleNode(@"/APPCONFIG/" + "_iGO8_EXE_PATH").InnerText);
                         ctr++;
 
                         ButtonHandler[ctr] = new SettingsClickHandler(SetIgo8WindowName);
                         ButtonText[ctr] = pluginLang.readPluginField(LanguageSection + @"_iGO8_WND_TXT");
-                        ButtonValue[ctr] = configxml.SelectSingleNode(@"/APPCONFIG/" + "_iGO8_WND_NAME").InnerText;
+                        ButtonValue[ctr] = System.Web.HttpUtility.HtmlDecode(configxml.SelectSingleNode(@"/APPCONFIG/" + "_iGO8_WND_NAME").InnerText);
                         ctr++;
                         ButtonHandler[ctr] = null;
                         ButtonText[ctr] = "";
@@ -321,13 +321,16 @@ namespace HelloWorld
             string dialogReturnKeyboard = null;
             string dialogReturnButton = null;
 
-            CF_systemDisplayDialog(CF_Dialogs.FileBrowserDir, this.pluginLang.readPluginField(this.LanguageSection + @"_iGO8_EXE"), this.ButtonValue[(int)value], (string)null, out dialogReturnKeyboard, out dialogReturnButton, out dialogReturnList, (skinListboxItem[])null, true, true, true, true, false, false, 1);
-            // The relative XPath still resolves here, because the document node is the context and
-            // APPCONFIG is its root element.
-            configxml.SelectSingleNode(@"APPCONFIG/" + "_iGO8_EXE_PATH").InnerText = System.Web.HttpUtility.HtmlEncode(dialogReturnKeyboard);
+            // The config and button text change only when the file browser returns OK.
+            if (CF_systemDisplayDialog(CF_Dialogs.FileBrowserDir, this.pluginLang.readPluginField(this.LanguageSection + @"_iGO8_EXE"), this.ButtonValue[(int)value], (string)null, out dialogReturnKeyboard, out dialogReturnButton, out dialogReturnList, (skinListboxItem[])null, true, true, true, true, false, false, 1) == DialogResult.OK)
+            {
+                // The relative XPath still resolves here, because the document node is the context and
+                // APPCONFIG is its root element.
+                configxml.SelectSingleNode(@"APPCONFIG/" + "_iGO8_EXE_PATH").InnerText = System.Web.HttpUtility.HtmlEncode(dialogReturnKeyboard);
 
-            // The button shows the raw text, while the XML holds the HtmlEncoded form.
-            ButtonValue[(int)value] = dialogReturnKeyboard;
+                // The button shows the raw text, while the XML holds the HtmlEncoded form.
+                ButtonValue[(int)value] = dialogReturnKeyboard;
+            }
         }
         #endregion
 

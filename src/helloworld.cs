@@ -167,7 +167,7 @@ namespace HelloWorld
         public override void CF_pluginClose()
         {
             this.WriteLog("CF_pluginClose");
-            this.oThread.Abort();
+            this.oThread?.Abort();
             this.igo8_save_settings();
             if (this != null)
             {
@@ -251,6 +251,7 @@ namespace HelloWorld
                     this.LoadSettings();
                 }
                 setup.Close();
+                setup.Dispose();
                 setup = null;
                 return cancel;
             }
@@ -695,8 +696,8 @@ namespace HelloWorld
         /// </summary>
         private void igo8_init()
         {
-            this.igo8_exe_path = pluginConfig.readPluginField("/APPCONFIG/_iGO8_EXE_PATH");
-            this.igo8_wnd_name = pluginConfig.readPluginField("/APPCONFIG/_iGO8_WND_NAME");
+            this.igo8_exe_path = HttpUtility.HtmlDecode(pluginConfig.readPluginField("/APPCONFIG/_iGO8_EXE_PATH"));
+            this.igo8_wnd_name = HttpUtility.HtmlDecode(pluginConfig.readPluginField("/APPCONFIG/_iGO8_WND_NAME"));
             if ((0 != this.igo8_exe_path.Length) && (0 != this.igo8_wnd_name.Length))
             {
                 this.igo8_config_ok = true;
@@ -791,13 +792,13 @@ namespace HelloWorld
                 base.Bounds = pluginBounds;
                 if (igo8_fullscreen)
                 {
-                    // Fullscreen uses the whole plugin area. Otherwise 48 is taken off both of the
-                    // last two values.
-                    HelloWorld.cf_wnd_rect = Rectangle.FromLTRB(base.Bounds.X, base.Bounds.Y, base.Bounds.Width, base.Bounds.Height);
+                    // Fullscreen uses the whole plugin area. Otherwise 48 is taken off its right and
+                    // bottom edges.
+                    HelloWorld.cf_wnd_rect = Rectangle.FromLTRB(base.Bounds.X, base.Bounds.Y, base.Bounds.Right, base.Bounds.Bottom);
                 }
                 else
                 {
-                    HelloWorld.cf_wnd_rect = Rectangle.FromLTRB(base.Bounds.X, base.Bounds.Y, base.Bounds.Width - 48, base.Bounds.Height - 48);
+                    HelloWorld.cf_wnd_rect = Rectangle.FromLTRB(base.Bounds.X, base.Bounds.Y, base.Bounds.Right - 48, base.Bounds.Bottom - 48);
                 }
                 // Runs after cf_wnd_rect is set, because the scale is derived from it.
                 this.calc_scale_factor();

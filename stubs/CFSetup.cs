@@ -50,7 +50,7 @@ namespace centrafuse.Plugins
             for (int i = 0; i < rows.Length; i++)
             {
                 int index = i;
-                rows[i] = new Button { Name = "ROW" + (i + 1), Bounds = new Rectangle(10, 40 + 36 * i, 400, 32), TextAlign = ContentAlignment.MiddleLeft };
+                rows[i] = new Button { Name = "ROW" + (i + 1), Bounds = new Rectangle(10, 40 + 36 * i, 400, 32), TextAlign = ContentAlignment.MiddleLeft, UseMnemonic = false };
                 rows[i].Click += delegate { pressRow(index); };
                 Controls.Add(rows[i]);
             }

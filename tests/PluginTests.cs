@@ -61,13 +61,7 @@ namespace HelloWorldTests
                 running.ForEach(pid => Process.GetProcessById(pid).Kill());
                 Until(() => false, 500);
             }
-            try
-            {
-                plugin?.CF_pluginClose();
-            }
-            catch (NullReferenceException)
-            {
-            }
+            plugin?.CF_pluginClose();
         }
 
         [Fact]
@@ -128,18 +122,20 @@ namespace HelloWorldTests
         }
 
         [Theory]
-        [InlineData("True", 790, 470, true)]
-        [InlineData("False", 790, 470, false)]
+        [InlineData("True", 805, 495, true)]
+        [InlineData("False", 760, 450, true)]
+        [InlineData("False", 765, 455, false)]
         public void ProgramAreaIsThePlugInInFullscreenAnd48LessOtherwiseAtAScaleOf1(string fullscreen, int x, int y, bool inside)
         {
             CFHost.settings[CF_ConfigSettings.xOffset] = "10";
+            CFHost.settings[CF_ConfigSettings.yOffset] = "20";
             Start("_iGO8_FULLSCREEN", fullscreen);
             plugin.CF_pluginShow();
             List<Point> seen = new List<Point>();
             Plugin.mouse_hooc_delegate = (msg, px, py) => { seen.Add(new Point(px, py)); return 1; };
             Cursor.Position = new Point(x, y);
             Assert.False(Filter(0x200));
-            Assert.Equal(inside ? new[] { new Point(x - 10, y) } : new Point[0], seen);
+            Assert.Equal(inside ? new[] { new Point(x - 10, y - 20) } : new Point[0], seen);
         }
 
         [Fact]
@@ -216,6 +212,9 @@ namespace HelloWorldTests
         [Fact]
         public void CloseStopsTheThreadSavesTheButtonPlaceAndDisposes()
         {
+            Start();
+            plugin.CF_pluginClose();
+            Assert.True(plugin.IsDisposed);
             Start(NavConfig);
             plugin.CF_pluginShow();
             Drag(30, 40);
@@ -242,13 +241,14 @@ namespace HelloWorldTests
         [Fact]
         public void SettingsPageKeepsTheConfigOnCancelAndOnDeclinedOk()
         {
-            Start("_iGO8_WND_NAME", "Old");
+            Start("_iGO8_EXE_PATH", "Old", "_iGO8_WND_NAME", "Old");
             plugin.CF_pluginShow();
             string before = File.ReadAllText(ConfigFile);
-            string row = null;
-            Answer(Press("ROW2"), f => { f.Controls["VALUE"].Text = "New"; Press("CANCEL")(f); }, f => row = f.Controls["ROW2"].Text, Press("ROW5"), Press("OK"), Press("CANCEL"), Press("CANCEL"));
+            string rows = null;
+            Action<Form> cancel = f => { f.Controls["VALUE"].Text = "New"; Press("CANCEL")(f); };
+            Answer(Press("ROW1"), cancel, Press("ROW2"), cancel, f => rows = f.Controls["ROW1"].Text + "|" + f.Controls["ROW2"].Text, Press("ROW5"), Press("OK"), Press("CANCEL"), Press("CANCEL"));
             Assert.Equal(DialogResult.Cancel, plugin.CF_pluginShowSetup());
-            Assert.Equal("Window name: Old", row);
+            Assert.Equal("Navigation program: Old|Window name: Old", rows);
             Assert.Equal(before, File.ReadAllText(ConfigFile));
         }
 
