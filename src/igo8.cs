@@ -12,7 +12,7 @@ namespace HelloWorld
         /// <summary>
         /// Starts the program only when the config names both its path and its window. Its end is
         /// reported on the UI thread through the host's MainForm, which outlives the plugin. The
-        /// thread starts in every case, so CF_pluginClose always has one to stop.
+        /// thread starts in every case, and CF_pluginClose stops it.
         /// </summary>
         private void igo8_start()
         {
