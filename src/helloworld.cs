@@ -56,7 +56,7 @@ namespace HelloWorld
         private static int igo8_button_dy;
         private bool igo8_button_pressed;
         private bool igo8_button_ignore;
-        public static my_delegate mouse_hooc_delegate;
+        public static mouse_handler mouse_hook_delegate;
         private static int igo8_debug_ctr = 0;
 
         /// <summary>
@@ -72,7 +72,7 @@ namespace HelloWorld
                 LogFilePath = LogFilePath + this.PluginName + "\\" + this.LogFile;
                 // Held in a static field so the handler stays reachable for as long as the type is
                 // loaded.
-                mouse_hooc_delegate = new my_delegate(this.igo8_mouse_handler);
+                mouse_hook_delegate = new mouse_handler(this.igo8_mouse_handler);
                 igo8_dy = 0;
                 igo8_dx = igo8_dy;
                 igo8_button_y = 0;
@@ -658,7 +658,7 @@ namespace HelloWorld
 
         /// <summary>
         /// Ratio of the host window to the program's size, passed with the window rectangle to
-        /// Module1. Example: a window 800 wide with igo8_dx 400 gives a scale_x of 2.0.
+        /// MouseHook. Example: a window 800 wide with igo8_dx 400 gives a scale_x of 2.0.
         /// </summary>
         private void calc_scale_factor()
         {
@@ -674,8 +674,8 @@ namespace HelloWorld
                 igo8_scale_y = 1f;
                 igo8_scale_x = 1f;
             }
-            Module1.set_mouse_scale(igo8_scale_x, igo8_scale_y);
-            Module1.set_mouse_rect(cf_wnd_rect.Left, cf_wnd_rect.Top, cf_wnd_rect.Width, cf_wnd_rect.Height);
+            MouseHook.set_mouse_scale(igo8_scale_x, igo8_scale_y);
+            MouseHook.set_mouse_rect(cf_wnd_rect.Left, cf_wnd_rect.Top, cf_wnd_rect.Width, cf_wnd_rect.Height);
         }
 
         private void HelloWorld_CF_Event_powerModeChanged(object sender, PowerModeChangedEventArgs e)
@@ -813,6 +813,6 @@ namespace HelloWorld
         /// <summary>
         /// Arguments are the message, x and y, as used by igo8_mouse_handler.
         /// </summary>
-        public delegate int my_delegate(int p0, int p1, int p2);
+        public delegate int mouse_handler(int msg, int x, int y);
     }
 }

@@ -82,7 +82,7 @@ namespace HelloWorldTests
             Assert.Equal("Hello World", plugin.CF_pluginDisplayName);
             Assert.Equal(Enumerable.Range(1, 15).Select(i => "BTN" + i), plugin.Controls.Cast<Control>().Select(c => c.Name));
             // The overlay is button_1.png's 48 pixels square, edges included.
-            Assert.Equal(new[] { 1, 0 }, new[] { Plugin.mouse_hooc_delegate(0x201, 99, 98), Plugin.mouse_hooc_delegate(0x201, 148, 98) });
+            Assert.Equal(new[] { 1, 0 }, new[] { Plugin.mouse_hook_delegate(0x201, 99, 98), Plugin.mouse_hook_delegate(0x201, 148, 98) });
         }
 
         [Theory]
@@ -132,7 +132,7 @@ namespace HelloWorldTests
             Start("_iGO8_FULLSCREEN", fullscreen);
             plugin.CF_pluginShow();
             List<Point> seen = new List<Point>();
-            Plugin.mouse_hooc_delegate = (msg, px, py) => { seen.Add(new Point(px, py)); return 1; };
+            Plugin.mouse_hook_delegate = (msg, px, py) => { seen.Add(new Point(px, py)); return 1; };
             Cursor.Position = new Point(x, y);
             Assert.False(Filter(0x200));
             Assert.Equal(inside ? new[] { new Point(x - 10, y - 20) } : new Point[0], seen);
@@ -198,7 +198,7 @@ namespace HelloWorldTests
         public void OverlayDragMovesTheButtonAndOtherMessagesPassThrough()
         {
             Start();
-            Plugin.my_delegate hook = Plugin.mouse_hooc_delegate;
+            Plugin.mouse_handler hook = Plugin.mouse_hook_delegate;
             // A drag of more than 2 pixels moves the button, and its release goes nowhere.
             Assert.Equal(new[] { 0, 0, 1 }, new[] { hook(0x201, 10, 10), hook(0x200, 100, 50), hook(0x202, 100, 50) });
             Assert.Empty(Commands());
@@ -206,7 +206,7 @@ namespace HelloWorldTests
             Assert.Equal(new[] { 0, 0, 0, 1 }, new[] { hook(0x201, 100, 50), hook(0x200, 102, 52), hook(0x202, 102, 52), hook(0x201, 10, 10) });
             Assert.Equal(new[] { "SHOWBACKGROUND", "SHOWHOME" }, Commands());
             Start("_iGO8_FULLSCREEN", "False");
-            Assert.Equal(1, Plugin.mouse_hooc_delegate(0x201, 10, 10));
+            Assert.Equal(1, Plugin.mouse_hook_delegate(0x201, 10, 10));
         }
 
         [Fact]
@@ -361,15 +361,15 @@ namespace HelloWorldTests
         /// </summary>
         private static void Drag(int x, int y)
         {
-            Plugin.mouse_hooc_delegate(0x201, 10, 10);
-            Plugin.mouse_hooc_delegate(0x200, x, y);
-            Plugin.mouse_hooc_delegate(0x202, x, y);
+            Plugin.mouse_hook_delegate(0x201, 10, 10);
+            Plugin.mouse_hook_delegate(0x200, x, y);
+            Plugin.mouse_hook_delegate(0x202, x, y);
         }
 
         private static bool Filter(int msg)
         {
             Message message = Message.Create(IntPtr.Zero, msg, IntPtr.Zero, IntPtr.Zero);
-            return new HelloWorld.Module1().PreFilterMessage(ref message);
+            return new HelloWorld.MouseHook().PreFilterMessage(ref message);
         }
 
         /// <summary>

@@ -5,15 +5,15 @@ namespace HelloWorld
 
     /// <summary>
     /// Hooks the mouse messages over the program's area and hands each one to
-    /// HelloWorld.mouse_hooc_delegate with the pointer's place in the program's own pixels. An
+    /// HelloWorld.mouse_hook_delegate with the pointer's place in the program's own pixels. An
     /// answer of 0 takes the message; 1 lets it through.
     /// </summary>
-    public class Module1 : IMessageFilter
+    public class MouseHook : IMessageFilter
     {
         private static float mouse_scale_x = 1f;
         private static float mouse_scale_y = 1f;
         private static Rectangle mouse_rect;
-        private static Module1 filter;
+        private static MouseHook filter;
 
         public static void set_mouse_scale(float scale_x, float scale_y)
         {
@@ -29,14 +29,14 @@ namespace HelloWorld
             mouse_rect = new Rectangle(left, top, width, height);
             if (filter == null)
             {
-                filter = new Module1();
+                filter = new MouseHook();
                 Application.AddMessageFilter(filter);
             }
         }
 
         public bool PreFilterMessage(ref Message m)
         {
-            if ((m.Msg < 0x200) || (m.Msg > 0x202) || (HelloWorld.mouse_hooc_delegate == null))
+            if ((m.Msg < 0x200) || (m.Msg > 0x202) || (HelloWorld.mouse_hook_delegate == null))
             {
                 return false;
             }
@@ -46,7 +46,7 @@ namespace HelloWorld
             {
                 return false;
             }
-            return 0 == HelloWorld.mouse_hooc_delegate(m.Msg, (int)((pointer.X - mouse_rect.Left) / mouse_scale_x), (int)((pointer.Y - mouse_rect.Top) / mouse_scale_y));
+            return 0 == HelloWorld.mouse_hook_delegate(m.Msg, (int)((pointer.X - mouse_rect.Left) / mouse_scale_x), (int)((pointer.Y - mouse_rect.Top) / mouse_scale_y));
         }
     }
 }
