@@ -60,12 +60,11 @@ namespace HelloWorld
         private static int igo8_debug_ctr = 0;
 
         /// <summary>
-        /// The flag is set only on the last line of the try block, so the base is disposed whenever
-        /// construction fails part way. The exception still propagates.
+        /// The base is disposed whenever construction fails part way. The exception still
+        /// propagates.
         /// </summary>
         public HelloWorld()
         {
-            bool flag = false;
             try
             {
                 LogFilePath = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) + "\\Centrafuse\\Plugins\\";
@@ -85,14 +84,11 @@ namespace HelloWorld
                 base.CF_pluginHasSettings = true;
                 base.CF_pluginHasBasicSettings = true;
                 this.AddConfigXml();
-                flag = true;
             }
-            finally
+            catch (Exception)
             {
-                if (!flag)
-                {
-                    base.Dispose(true);
-                }
+                base.Dispose(true);
+                throw;
             }
         }
 
@@ -169,10 +165,7 @@ namespace HelloWorld
             this.WriteLog("CF_pluginClose");
             this.oThread?.Abort();
             this.igo8_save_settings();
-            if (this != null)
-            {
-                this.Dispose();
-            }
+            this.Dispose();
         }
 
         public override void CF_pluginCommand(string command, string param1, string param2)
@@ -535,7 +528,6 @@ namespace HelloWorld
 
         private void BTN15_Click(object sender, MouseEventArgs e)
         {
-            Exception exception = null;
             this.WriteLog("BTN15 clicked.");
             try
             {
@@ -545,9 +537,8 @@ namespace HelloWorld
                 this.igo8_save_settings();
                 this.ScalePlugin();
             }
-            catch (Exception exception2)
+            catch (Exception exception)
             {
-                exception = exception2;
                 CFTools.writeError(exception.ToString());
             }
         }
@@ -725,20 +716,10 @@ namespace HelloWorld
         {
             XmlDocument document = new XmlDocument();
             document.Load(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) + "\\Centrafuse\\" + this.PluginPath + this.ConfigurationFile);
-            int igo8_button_x = HelloWorld.igo8_button_x;
             document.SelectSingleNode("APPCONFIG/_iGO8_BUTTON_X").InnerText = HttpUtility.HtmlEncode(igo8_button_x.ToString());
-            igo8_button_x = igo8_button_y;
-            document.SelectSingleNode("APPCONFIG/_iGO8_BUTTON_Y").InnerText = HttpUtility.HtmlEncode(igo8_button_x.ToString());
-            igo8_button_x = igo8_button_y;
-            document.SelectSingleNode("APPCONFIG/_iGO8_BUTTON_Y").InnerText = HttpUtility.HtmlEncode(igo8_button_x.ToString());
-            bool igo8_fullscreen = HelloWorld.igo8_fullscreen;
+            document.SelectSingleNode("APPCONFIG/_iGO8_BUTTON_Y").InnerText = HttpUtility.HtmlEncode(igo8_button_y.ToString());
             document.SelectSingleNode("APPCONFIG/_iGO8_FULLSCREEN").InnerText = HttpUtility.HtmlEncode(igo8_fullscreen.ToString());
             document.Save(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) + "\\Centrafuse\\" + this.PluginPath + this.ConfigurationFile);
-            IDisposable disposable = document as IDisposable;
-            if (disposable != null)
-            {
-                disposable.Dispose();
-            }
             base.CF_loadConfig(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) + "\\Centrafuse\\" + this.PluginPath + this.ConfigurationFile);
         }
 
@@ -760,7 +741,6 @@ namespace HelloWorld
         /// </summary>
         private void ScalePlugin()
         {
-            Exception exception = null;
             this.WriteLog("ScalePlugin");
             try
             {
@@ -803,9 +783,8 @@ namespace HelloWorld
                 // Runs after cf_wnd_rect is set, because the scale is derived from it.
                 this.calc_scale_factor();
             }
-            catch (Exception exception2)
+            catch (Exception exception)
             {
-                exception = exception2;
                 CFTools.writeError(exception.ToString());
             }
         }
