@@ -2,7 +2,6 @@ using System;
 using System.Windows.Forms;
 using System.Xml;
 using centrafuse.Plugins;
-using centrafuse.Plugins.CFControls;
 
 namespace HelloWorld
 {
@@ -276,7 +275,7 @@ namespace HelloWorld
 
                 // Nothing is written unless the user confirms the overwrite prompt. Any other
                 // result leaves the files untouched and the dialog open.
-                if (CF_systemDisplayDialog(CF_Dialogs.Message, LanguageReader.getText("APPLANG/SETUP/OVERWRITETEXT"), (string)null, (string)null, out dialogReturnButton, out dialogReturnKeyboard, out dialogReturnList, (skinListboxItem[])null, true, true, true, true, false, false, 1) == DialogResult.OK)
+                if (CF_systemDisplayDialog(CF_Dialogs.Message, LanguageReader.getText("APPLANG/SETUP/OVERWRITETEXT"), null, null, out dialogReturnButton, out dialogReturnKeyboard, out dialogReturnList, null, true, true, true, true, false, false, 1) == DialogResult.OK)
                 {
                     // This rebuilds the same path stored in configfilepath, so the file loaded in
                     // the constructor is the one overwritten.
@@ -322,7 +321,7 @@ namespace HelloWorld
             string dialogReturnButton = null;
 
             // The config and button text change only when the file browser returns OK.
-            if (CF_systemDisplayDialog(CF_Dialogs.FileBrowserDir, this.pluginLang.readPluginField(this.LanguageSection + @"_iGO8_EXE"), this.ButtonValue[(int)value], (string)null, out dialogReturnKeyboard, out dialogReturnButton, out dialogReturnList, (skinListboxItem[])null, true, true, true, true, false, false, 1) == DialogResult.OK)
+            if (CF_systemDisplayDialog(CF_Dialogs.FileBrowserDir, this.pluginLang.readPluginField(this.LanguageSection + @"_iGO8_EXE"), this.ButtonValue[(int)value], null, out dialogReturnKeyboard, out dialogReturnButton, out dialogReturnList, null, true, true, true, true, false, false, 1) == DialogResult.OK)
             {
                 // The relative XPath still resolves here, because the document node is the context and
                 // APPCONFIG is its root element.
@@ -359,7 +358,7 @@ namespace HelloWorld
 
                 // The config and button text change only when the keyboard dialog returns OK. Any
                 // other result keeps the previous name.
-                if (CF_systemDisplayDialog(CF_Dialogs.Keyboard, this.pluginLang.readPluginField(this.LanguageSection + @"_iGO8_WND_TXT"), this.ButtonValue[(int)value], (string)null, out dialogReturnKeyboard, out dialogReturnButton, out dialogReturnList, (skinListboxItem[])null, true, true, true, true, false, false, 1) == DialogResult.OK)
+                if (CF_systemDisplayDialog(CF_Dialogs.Keyboard, this.pluginLang.readPluginField(this.LanguageSection + @"_iGO8_WND_TXT"), this.ButtonValue[(int)value], null, out dialogReturnKeyboard, out dialogReturnButton, out dialogReturnList, null, true, true, true, true, false, false, 1) == DialogResult.OK)
                 {
                     // This throws if the node is missing; the catch below logs it and the button
                     // text stays unchanged.

@@ -131,9 +131,9 @@ namespace HelloWorld
             try
             {
                 base.CF_clearControls();
-                string str = this.PluginPathSkins + this.currentSkin;
-                base.CF_initSkin(str + @"\skin.xml");
-                base.CF_loadImages(str + @"\HelloWorld_off.png", str + @"\HelloWorld_down.png");
+                string skinPath = this.PluginPathSkins + this.currentSkin;
+                base.CF_initSkin(skinPath + @"\skin.xml");
+                base.CF_loadImages(skinPath + @"\HelloWorld_off.png", skinPath + @"\HelloWorld_down.png");
                 this.ScalePlugin();
                 base.CF_createButton("BTN1", "", new MouseEventHandler(this.BTN1_Click));
                 base.CF_createButton("BTN2", "", new MouseEventHandler(this.BTN2_Click));
@@ -175,7 +175,7 @@ namespace HelloWorld
 
         public override string CF_pluginData(string command, string param)
         {
-            this.WriteLog(("HelloWorld: CF_pluginData: " + command + " " + param));
+            this.WriteLog("HelloWorld: CF_pluginData: " + command + " " + param);
             return "";
         }
 
@@ -232,26 +232,26 @@ namespace HelloWorld
         public override DialogResult CF_pluginShowSetup()
         {
             this.WriteLog("CF_pluginShowSetup");
-            DialogResult cancel = DialogResult.Cancel;
+            DialogResult result = DialogResult.Cancel;
             try
             {
                 Setup setup = new Setup();
                 setup.MainForm = base.MainForm;
                 setup.setupSection();
-                cancel = setup.ShowDialog();
-                if (cancel == DialogResult.OK)
+                result = setup.ShowDialog();
+                if (result == DialogResult.OK)
                 {
                     this.LoadSettings();
                 }
                 setup.Close();
                 setup.Dispose();
                 setup = null;
-                return cancel;
+                return result;
             }
             catch (Exception exception)
             {
                 CFTools.writeError(exception.ToString());
-                return cancel;
+                return result;
             }
         }
 
@@ -361,12 +361,12 @@ namespace HelloWorld
         /// </summary>
         private string TranslateText(string text)
         {
-            string str = pluginLang.readPluginField(this.LanguageSection + text);
-            if (str == "")
+            string translation = pluginLang.readPluginField(this.LanguageSection + text);
+            if (translation == "")
             {
                 return text;
             }
-            return str.Replace("\\n", "\n");
+            return translation.Replace("\\n", "\n");
         }
 
         /// <summary>
@@ -413,7 +413,7 @@ namespace HelloWorld
                             // drag, so the release that follows does not go home. Because the
                             // position is updated on every move, the check compares against the
                             // previous move, not the press point.
-                            if ((Math.Abs((int)(igo8_button_x - x)) > 2) || (Math.Abs((int)(igo8_button_y - y)) > 2))
+                            if ((Math.Abs(igo8_button_x - x) > 2) || (Math.Abs(igo8_button_y - y) > 2))
                             {
                                 this.igo8_button_ignore = true;
                             }
@@ -657,8 +657,8 @@ namespace HelloWorld
             // zero.
             if ((0 != igo8_dx) && (0 != igo8_dy))
             {
-                igo8_scale_x = ((float)cf_wnd_rect.Width) / ((float)igo8_dx);
-                igo8_scale_y = ((float)cf_wnd_rect.Height) / ((float)igo8_dy);
+                igo8_scale_x = (float)cf_wnd_rect.Width / igo8_dx;
+                igo8_scale_y = (float)cf_wnd_rect.Height / igo8_dy;
             }
             else
             {
@@ -750,25 +750,18 @@ namespace HelloWorld
                 // pluginDisplay is counted from 1, hence the -1 index into Screen.AllScreens.
                 Rectangle bounds = Screen.AllScreens[pluginDisplay - 1].Bounds;
                 Rectangle pluginBounds = base.Bounds;
-                double skinWidthRatio = pluginSkinReader.skinWidthRatio;
-                int num2 = int.Parse(pluginSkinReader.readPluginField(screenpath + "/WIDTH"));
-                int num3 = (int)(skinWidthRatio * ((double)num2));
+                int skinWidth = int.Parse(pluginSkinReader.readPluginField(screenpath + "/WIDTH"));
+                int width = (int)(pluginSkinReader.skinWidthRatio * skinWidth);
                 // Centres the scaled skin inside the default width and adds the X offset. Example:
                 // defaultw 800, skin WIDTH 600, ratio 1.0, xOffset 0 gives (800-600)/2 = 100.
-                int num4 = ((int.Parse(base.CF_getConfigSetting(CF_ConfigSettings.defaultw)) - num3) / 2) + int.Parse(base.CF_getConfigSetting(CF_ConfigSettings.xOffset));
-                pluginBounds.X = bounds.X + num4;
-                bounds = Screen.AllScreens[pluginDisplay - 1].Bounds;
-                double skinHeightRatio = pluginSkinReader.skinHeightRatio;
-                int num5 = int.Parse(pluginSkinReader.readPluginField(screenpath + "/HEIGHT"));
-                int num6 = (int)(skinHeightRatio * ((double)num5));
-                int num7 = ((int.Parse(base.CF_getConfigSetting(CF_ConfigSettings.defaulth)) - num6) / 2) + int.Parse(base.CF_getConfigSetting(CF_ConfigSettings.yOffset));
-                pluginBounds.Y = bounds.Y + num7;
-                double num8 = pluginSkinReader.skinWidthRatio;
-                int num9 = int.Parse(pluginSkinReader.readPluginField(screenpath + "/WIDTH"));
-                pluginBounds.Width = (int)(num8 * ((double)num9));
-                double num10 = pluginSkinReader.skinHeightRatio;
-                int num11 = int.Parse(pluginSkinReader.readPluginField(screenpath + "/HEIGHT"));
-                pluginBounds.Height = (int)(num10 * ((double)num11));
+                int left = ((int.Parse(base.CF_getConfigSetting(CF_ConfigSettings.defaultw)) - width) / 2) + int.Parse(base.CF_getConfigSetting(CF_ConfigSettings.xOffset));
+                pluginBounds.X = bounds.X + left;
+                int skinHeight = int.Parse(pluginSkinReader.readPluginField(screenpath + "/HEIGHT"));
+                int height = (int)(pluginSkinReader.skinHeightRatio * skinHeight);
+                int top = ((int.Parse(base.CF_getConfigSetting(CF_ConfigSettings.defaulth)) - height) / 2) + int.Parse(base.CF_getConfigSetting(CF_ConfigSettings.yOffset));
+                pluginBounds.Y = bounds.Y + top;
+                pluginBounds.Width = width;
+                pluginBounds.Height = height;
                 base.Bounds = pluginBounds;
                 if (igo8_fullscreen)
                 {

@@ -88,11 +88,11 @@ namespace centrafuse.Plugins
                 return;
             }
             object value = i;
-            bool flag;
-            if (bool.TryParse(ButtonValue[i], out flag))
+            bool on;
+            if (bool.TryParse(ButtonValue[i], out on))
             {
-                ButtonValue[i] = (!flag).ToString();
-                value = !flag;
+                ButtonValue[i] = (!on).ToString();
+                value = !on;
             }
             ButtonHandler[i](ref value);
             showRow(i);
